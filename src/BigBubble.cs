@@ -1,0 +1,69 @@
+using UnityEngine;
+
+public class BigBubble : Bubble
+{
+    /// <summary>
+    /// This field hides the base burstEffectPrefab. Burst below uses this one, while reaching the
+    /// target uses the base one.
+    /// </summary>
+    public GameObject burstEffectPrefab; // 大泡泡爆裂效果预制体
+
+    public GameObject mediumBubblePrefab; // 中泡泡的预制体
+
+    public float customSpeed = 1f; // 自定义速度
+
+
+    protected override void SetBubbleType()
+    {
+        bubbleType = BubbleType.Big;
+        velocity = new Vector2(customSpeed, customSpeed);
+        scoreValue = 30;
+    }
+
+    /// <summary>
+    /// Does not call base.Burst, so no score popup appears. The object is deactivated now and
+    /// destroyed after 5 seconds.
+    /// </summary>
+    public override void Burst()
+    {
+        // 触发背景抖动
+        WindowEffectController.Instance.TriggerEffects();
+
+        ComboController.Instance.HitSuccess();
+
+        // 播放爆裂音效
+        AudioManager.PlayAudio(AudioNames.BubbleBurst, false);
+
+        if (burstEffectPrefab != null)
+        {
+            Instantiate(burstEffectPrefab, transform.position, transform.rotation);
+        }
+        else
+        {
+            Debug.LogWarning("未设置泡泡爆裂效果预制体");
+        }
+
+        // 加分
+        if (GameManager.Instance != null)
+        {
+            GameManager.Instance.AddScore(scoreValue);
+        }
+
+        // The prefab needs a child named "bubble". The two medium bubbles are centred on it, 2
+        // units apart on x.
+        Vector2 currentBigBubblePosition = transform.Find("bubble").position;
+        Vector2 offset = new Vector2(1f, 0f);
+
+        // 生成两个中泡泡
+        GameObject mediumBubbleLeft = Instantiate(mediumBubblePrefab, Vector2.zero, Quaternion.identity);
+        GameObject mediumBubbleRight = Instantiate(mediumBubblePrefab, Vector2.zero, Quaternion.identity);
+
+        // 设置新泡泡的位置
+        mediumBubbleLeft.transform.position = currentBigBubblePosition + offset;
+        mediumBubbleRight.transform.position = currentBigBubblePosition - offset;
+
+        // 销毁当前泡泡
+        gameObject.SetActive(false);
+        Destroy(gameObject, 5f);
+    }
+}
