@@ -41,10 +41,7 @@ public static class Program
             }
             else if (char.IsLetter(words[0][0]) && Enum.TryParse(words[0], true, out KeyCode key))
             {
-                EngineHost.Press(key);
-                EngineHost.Run(seconds);
-                EngineHost.Release(key);
-                EngineHost.Frame();
+                Hold(key, seconds);
             }
             else
             {
@@ -54,6 +51,15 @@ public static class Program
             PrintState();
         }
         return 0;
+    }
+
+    /// <summary>Holds a key for that many seconds of game time, then releases it for a frame.</summary>
+    public static void Hold(KeyCode key, float seconds = 0.1f)
+    {
+        EngineHost.Press(key);
+        EngineHost.Run(seconds);
+        EngineHost.Release(key);
+        EngineHost.Frame();
     }
 
     private static void PrintState()

@@ -63,9 +63,9 @@ public class BubbleSpawnerManager : MonoBehaviour
             return;
         }
 
-        // Stages end at Time.time against their own startTime plus duration. The next stage's
-        // startTime is not waited for, and at most one stage advances per frame.
-        if (Time.time >= levelStages[currentStageIndex].startTime + levelStages[currentStageIndex].duration)
+        // Stages end at the time since the scene loaded against their own startTime plus duration.
+        // The next stage's startTime is not waited for, and at most one stage advances per frame.
+        if (Time.timeSinceLevelLoad >= levelStages[currentStageIndex].startTime + levelStages[currentStageIndex].duration)
         {
             // 当前阶段时间结束，切换到下一阶段
             currentStageIndex++;

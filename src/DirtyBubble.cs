@@ -29,8 +29,6 @@ public class DirtyBubble : Bubble
         // 播放爆裂音效
         AudioManager.PlayAudio(AudioNames.BubbleBurst, false);
 
-        GameManager.Instance.AddScore(scoreValue);
-
         Debug.Log($"触碰到了脏话泡泡");
         base.Burst();
     }

@@ -40,15 +40,15 @@ public class Fat : NPC
             Debug.LogError("无法找到子物体 T_fat_idle 或 T_blamingFat_0!");
         }
 
-        // 初始化时隐藏 fatIdle，显示 blamingFat
+        // 初始化时显示 fatIdle，隐藏 blamingFat
         if (fatIdle != null)
         {
-            fatIdle.SetActive(false);
+            fatIdle.SetActive(true);
         }
 
         if (blamingFat != null)
         {
-            blamingFat.SetActive(true);
+            blamingFat.SetActive(false);
         }
     }
 

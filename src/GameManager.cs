@@ -96,6 +96,7 @@ public class GameManager : MonoBehaviour
         currentGameState = GameState.Playing;
         currentScore = 0;
         currentPlayerHealth = initialPlayerHealth;
+        currentKidCount = 0;
     }
 
     public void SetManager()

@@ -114,7 +114,7 @@ public class LevelManager : MonoBehaviour
         GameObject prefab = GetPrefabByType(type);
         if (prefab != null)
         {
-            NPC npc = Instantiate(prefab, position, Quaternion.identity).GetComponent<NPC>();
+            NPC npc = Instantiate(prefab, position, Quaternion.identity).GetComponentInChildren<NPC>();
             if (npc != null)
             {
                 npc.npcType = type;

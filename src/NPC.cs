@@ -61,7 +61,7 @@ public abstract class NPC : MonoBehaviour
         // 如果超过了 lifetime 限制，触发退出
         if (timeAlive >= lifetime)
         {
-            // Exit only logs, and it runs again every frame once lifetime has passed.
+            // Exit removes the NPC's root at the end of the frame, so this runs once.
             Exit();
         }
 
@@ -109,6 +109,7 @@ public abstract class NPC : MonoBehaviour
     protected void Exit()
     {
         Debug.Log($"{npcType} NPC has exited the scene.");
+        Destroy(transform.parent.gameObject);
     }
 
     protected void Flip()

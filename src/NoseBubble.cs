@@ -49,17 +49,11 @@ public class NoseBubble : Bubble
 
         ComboController.Instance.HitSuccess();
 
-        // 增加分数
-        if (GameManager.Instance != null)
-        {
-            GameManager.Instance.AddScore(scoreValue);
-        }
-
         Debug.Log($"戳中鼻涕泡");
 
-        // Key by player angle: -60 to 60 is W, above 60 up to 180 is A, and anything else, below
-        // -60 or above 180, is D.
-        float currentRotation = playerController.GetCurrentRotation();
+        // Key by the player's signed angle (-180 to 180): -60 to 60 is W, above 60 is A, below -60
+        // is D. The score comes from base.Burst.
+        float currentRotation = Mathf.DeltaAngle(0f, playerController.GetCurrentRotation());
         KeyCode correctKey;
 
         // 根据 Player 的当前角度决定按键

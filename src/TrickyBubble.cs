@@ -19,9 +19,6 @@ public class TrickyBubble : Bubble
     {
         AudioManager.PlayAudio(AudioNames.BubbleBurst, false);
 
-        // 加分
-        GameManager.Instance.AddScore(scoreValue);
-
         // The two small bubbles sit 1 unit apart, centred on this bubble's root position.
         Vector2 offset = new Vector2(0.5f, 0f);
 

@@ -33,7 +33,7 @@ public class WavingBubble : MonoBehaviour
 
     /// <summary>
     /// perturbationAmount is multiplied by baseRadius, so bigger bubbles wobble more.
-    /// InitialPerturbationAmount takes the manager's perturbationAmount.
+    /// InitialPerturbationAmount takes the manager's InitialPerturbationAmount.
     /// </summary>
     private void getValue() {
         scaleWhole = manager.scaleWhole;
@@ -42,7 +42,7 @@ public class WavingBubble : MonoBehaviour
         springConstant = manager.springConstant;
         randomPerturbationIntervalRange = manager.randomPerturbationIntervalRange;
         perturbationAmount = manager.perturbationAmount * baseRadius;
-        InitialPerturbationAmount = manager.perturbationAmount;
+        InitialPerturbationAmount = manager.InitialPerturbationAmount;
     }
 
     private void Awake()
