@@ -33,16 +33,11 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.keptOnLoad = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            Instantiate(original, (position, rotation));
-
-        private static T Instantiate<T>(T original, (Vector3, Quaternion)? pose) where T : Object
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is not GameObject go) throw new NotSupportedException("Only GameObjects are instantiated here.");
-            return (T)(Object)Cloning.Clone(go, pose);
+            return (T)(Object)Cloning.Clone(go, position, rotation);
         }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
@@ -57,8 +52,6 @@ namespace UnityEngine
         internal bool activeSelfValue = true;
         internal bool isAsset;
         internal bool keptOnLoad;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -136,7 +129,6 @@ namespace UnityEngine
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
-        public string tag { get => owner.tag; set => owner.tag = value; }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
@@ -200,7 +192,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
         // The world pose stays where it was, as Unity's parent setter does.
@@ -229,7 +220,7 @@ namespace UnityEngine
             set => localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
 
@@ -260,7 +251,7 @@ namespace UnityEngine
     {
         // Copies the hierarchy with its components' field values; references into the copied
         // hierarchy point into the copy, arrays and lists are copied, other references are kept.
-        internal static GameObject Clone(GameObject original, (Vector3 position, Quaternion rotation)? pose)
+        internal static GameObject Clone(GameObject original, Vector3 position, Quaternion rotation)
         {
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<(Component from, Component to)>();
@@ -272,11 +263,8 @@ namespace UnityEngine
                 clone.name = original.name + "(Clone)";
                 foreach (var (from, to) in pairs)
                     CopyFields(from, to, map);
-                if (pose is var (position, rotation))
-                {
-                    clone.transform.position = position;
-                    clone.transform.rotation = rotation;
-                }
+                clone.transform.position = position;
+                clone.transform.rotation = rotation;
             }
             finally
             {
