@@ -133,10 +133,7 @@ namespace UnityEngine
 
         private static void EndOfFrame()
         {
-            var due = doomed.Where(d => d.due <= time).ToList();
-            doomed.RemoveAll(d => d.due <= time);
-            DestroyNow(due.Select(d => d.target));
-
+            DestroyDue();
             if (sceneToLoad >= 0)
             {
                 int index = sceneToLoad;
@@ -162,9 +159,15 @@ namespace UnityEngine
                 deferAwake--;
             }
             foreach (MonoBehaviour b in behaviours.ToArray()) Awake(b);
-            var now = doomed.Where(d => d.due <= time).ToList();
+            DestroyDue();
+        }
+
+        // What Destroy asked for by now goes, a copy that destroyed itself in Awake among it.
+        private static void DestroyDue()
+        {
+            var due = doomed.Where(d => d.due <= time).ToList();
             doomed.RemoveAll(d => d.due <= time);
-            DestroyNow(now.Select(d => d.target));
+            DestroyNow(due.Select(d => d.target));
         }
 
         internal static void RequestLoad(int index)
