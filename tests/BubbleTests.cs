@@ -5,19 +5,17 @@ using Xunit;
 public class BubbleTests : GameTest
 {
     [Fact]
-    public void EachSpawnerLaunchesFromItsPointAtItsIntervalWithTheSoundOfThePrefabIndex()
+    public void TheSpawnerLaunchesFromOneOfItsPointsAtItsIntervalWithTheSoundOfThePrefabIndex()
     {
-        Bubble[] first = FindAll<Bubble>();
-        Assert.Equal(3, first.Length);
-        foreach (string point in new[] { "SpawnUp", "SpawnLeft", "SpawnRight" })
-            Assert.Single(first, b => Vector3.Distance(b.transform.position, GameObject.Find(point).transform.position) < 0.1f);
-        Assert.Equal(first.Count(b => b.bubbleType == Bubble.BubbleType.Small), Count("[Sound] 小泡泡发射"));
-        Assert.Equal(first.Count(b => b.bubbleType == Bubble.BubbleType.Medium), Count("[Sound] 中泡泡发射"));
+        Bubble first = Assert.Single(FindAll<Bubble>());
+        Assert.Contains(new[] { "SpawnUp", "SpawnLeft", "SpawnRight" },
+            point => Vector3.Distance(first.transform.position, GameObject.Find(point).transform.position) < 0.1f);
+        Assert.Equal(1, Count(first.bubbleType == Bubble.BubbleType.Small ? "[Sound] 小泡泡发射" : "[Sound] 中泡泡发射"));
 
         Run(2.3f);
-        Assert.Equal(3, Count("泡泡发射"));
+        Assert.Equal(1, Count("泡泡发射"));
         Run(1.4f);
-        Assert.Equal(6, Count("泡泡发射"));
+        Assert.Equal(2, Count("泡泡发射"));
     }
 
     [Fact]
