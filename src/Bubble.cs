@@ -148,7 +148,6 @@ public abstract class Bubble : MonoBehaviour
 
 
         AudioManager.PlayAudio(AudioNames.BubbleBurst, false);
-        AudioManager.PlayAudio(AudioNames.BubbleBurst, false);
 
         // 增加分数
         if (GameManager.Instance != null)

@@ -108,8 +108,8 @@ public class Fat : NPC
                 bubbleSpawner.enabled = true;
             }
 
-            // AlertTimer is already running at this point, so two exit coroutines can each end in
-            // ExitScene.
+            // AlertTimer is already running at this point; whichever of the two ends first starts the
+            // flee, and ExitScene starts it only once.
             StartCoroutine(ExitAfterAlert());
         }
     }
@@ -133,7 +133,10 @@ public class Fat : NPC
 
     void ExitScene()
     {
-        StartCoroutine(MoveToTargetAndExit());
+        if (!isExiting)
+        {
+            StartCoroutine(MoveToTargetAndExit());
+        }
     }
 
     /// <summary>

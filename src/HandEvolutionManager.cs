@@ -144,7 +144,7 @@ public class HandEvolutionManager : MonoBehaviour
 
     /// <summary>
     /// Clamps the level to 1..maxEvolutionLevel; with fewer sprites than the level, it drops to the
-    /// sprite count, the highest level that has a sprite.
+    /// sprite count, the highest level that has a sprite, and with no sprites to 1.
     /// </summary>
     private void ValidateEvolutionLevel()
     {
@@ -153,7 +153,7 @@ public class HandEvolutionManager : MonoBehaviour
         if (fingerSprites.Length < currentEvolutionLevel)
         {
             Debug.LogError($"缺少等级 {currentEvolutionLevel} 的手指Sprite！");
-            currentEvolutionLevel = fingerSprites.Length;
+            currentEvolutionLevel = Mathf.Max(1, fingerSprites.Length);
         }
     }
 

@@ -116,6 +116,7 @@ public class PlayerController : MonoBehaviour
     private Quaternion sleeveOriginalRotation; // 袖子原始旋转
     
     private Coroutine currentAttackCoroutine = null;
+    private Dictionary<SpriteRenderer, float> missIndicatorAlphas = new Dictionary<SpriteRenderer, float>(); // 空戳指示物体的原始不透明度
     /// <summary>
     /// While true, PerformAttack exits at once, so only one arm animation runs at a time.
     /// </summary>
@@ -540,6 +541,9 @@ public class PlayerController : MonoBehaviour
                 // Yielding on the nested coroutine makes the hits strictly sequential. The hit is
                 // reported only after the arm has retracted.
                 yield return StartCoroutine(PerformAttack(targets[i].transform.position, adjustedAttackDuration));
+                // PerformAttack clears isAttacking as it ends; the sequence still runs, so a key
+                // pressed between its hits starts no second strike.
+                isAttacking = true;
                 
                 // 通知PlayerStats命中气泡
                 if (playerStats != null)
@@ -555,8 +559,8 @@ public class PlayerController : MonoBehaviour
             }
         }
 
-        // PerformAttack already clears isAttacking after each hit. Setting it here makes the flag
-        // stay false once the whole sequence ends.
+        // The flag is set again after each hit above; clearing it here lets the next strike in
+        // once the whole sequence ends.
         isAttacking = false;
     }
 
@@ -663,7 +667,7 @@ public class PlayerController : MonoBehaviour
             if (armTransform != null)
             {
                 // 计算缩放比例（基于手部的移动距离）
-                float scaleY = (newHandY - originalHandLocalPos.y) / originalArmLocalScale.y;
+                float scaleY = 1f + (newHandY - originalHandLocalPos.y) / originalArmLocalScale.y;
                 
                 // 应用缩放（保持X和Z轴的缩放不变）
                 armTransform.localScale = new Vector3(
@@ -705,7 +709,7 @@ public class PlayerController : MonoBehaviour
             // 更新手臂的缩放
             if (armTransform != null)
             {
-                float scaleY = (newHandY - originalHandLocalPos.y) / originalArmLocalScale.y;
+                float scaleY = 1f + (newHandY - originalHandLocalPos.y) / originalArmLocalScale.y;
                 armTransform.localScale = new Vector3(
                     originalArmLocalScale.x,
                     originalArmLocalScale.y * scaleY,
@@ -742,13 +746,17 @@ public class PlayerController : MonoBehaviour
         {
             // 保存原始不透明度值
             SpriteRenderer[] sprites = missIndicator.GetComponentsInChildren<SpriteRenderer>();
-            // Original alphas are stored per renderer so that children with different base opacity
-            // fade proportionally and are restored exactly.
-            Dictionary<SpriteRenderer, float> originalAlphas = new Dictionary<SpriteRenderer, float>();
+            // Original alphas are stored per renderer, once, so that children with different base
+            // opacity fade proportionally and are restored exactly, also when a second miss starts
+            // a fade while the first one runs.
+            Dictionary<SpriteRenderer, float> originalAlphas = missIndicatorAlphas;
             
             foreach (SpriteRenderer sprite in sprites)
             {
-                originalAlphas[sprite] = sprite.color.a;
+                if (!originalAlphas.ContainsKey(sprite))
+                {
+                    originalAlphas[sprite] = sprite.color.a;
+                }
             }
             
             float elapsedTime = 0f;

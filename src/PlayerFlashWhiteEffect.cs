@@ -47,12 +47,13 @@ public class PlayerFlashWhiteEffect : MonoBehaviour
 
     public void FlashWhite()
     {
+        StopAllCoroutines();
         StartCoroutine(FlashCoroutine());
     }
 
     /// <summary>
-    /// Each call runs its own coroutine. It holds _Blink at 0.8 for blinkDuration seconds and then
-    /// sets it back to 0.
+    /// Each call stops the flash before it and runs its own coroutine, so _Blink holds at 0.8 for
+    /// blinkDuration seconds after the last call and then goes back to 0.
     /// </summary>
     private IEnumerator FlashCoroutine()
     {

@@ -11,16 +11,17 @@ public class ScoreRoller : MonoBehaviour
     private float elapsedTime;
 
     /// <summary>
-    /// Takes the final score from GameManager, which must already exist.
+    /// Takes the final score from GameManager, which must already exist, and rolls to it from the
+    /// count shown at the start.
     /// </summary>
     private void Start()
     {
         // 获取游戏最终分数
-        currentScore = GameManager.Instance.GetScore();
+        int finalScore = GameManager.Instance.GetScore();
         // 初始显示当前分数
         scoreText.text = currentScore.ToString();
         // 开始滚动逻辑
-        UpdateScore(currentScore);
+        UpdateScore(finalScore);
     }
 
     public void UpdateScore(int newScore)

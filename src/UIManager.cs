@@ -105,9 +105,12 @@ public class UIManager : MonoBehaviour
         // 订阅疲劳值变化事件
         playerStats.onFatigueChanged.AddListener(UpdateFatigueUI);
         // 订阅连击系统事件
-        comboManager.onComboChanged.AddListener(UpdateComboUI);
-        comboManager.onComboMultiplierChanged.AddListener(UpdateMultiplierUI);
-        comboManager.onComboBreak.AddListener(OnComboBreak);
+        if (comboManager != null)
+        {
+            comboManager.onComboChanged.AddListener(UpdateComboUI);
+            comboManager.onComboMultiplierChanged.AddListener(UpdateMultiplierUI);
+            comboManager.onComboBreak.AddListener(OnComboBreak);
+        }
         // 订阅分数变化事件
         GameManager.Instance.onScoreChanged.AddListener(UpdateScoreUI);
         // 订阅进化等级变化事件

@@ -82,5 +82,9 @@ public class ComboTests : GameTest
         for (int i = 0; i < 20; i++) Find<ComboManager>().AddCombo();
 
         Assert.Equal(2, hand.GetCurrentEvolutionLevel());
+
+        hand.Set("fingerSprites", new Sprite[0]);
+        Find<ComboManager>().AddCombo();
+        Assert.Equal(1, hand.GetCurrentEvolutionLevel());
     }
 }

@@ -41,6 +41,7 @@ public class NpcTests : GameTest
     public void APokedKidCriesFleesAndIsGoneAndTheThirdWins()
     {
         Quiet();
+        GameManager.Instance.AddScore(100);
         for (int poked = 1; poked <= 2; poked++)
         {
             GameObject kid = Spawn("Kid", Ahead);
@@ -57,7 +58,9 @@ public class NpcTests : GameTest
 
         Run(0.8f);
         Assert.Equal("WinScene", EngineHost.SceneName);
-        Run(3.1f);
+        Run(0.5f);
+        Assert.InRange(int.Parse(Text("ScoreRoller")), 1, GameManager.finalScore - 1);
+        Run(2.6f);
         Assert.Equal(GameManager.finalScore.ToString(), Text("ScoreRoller"));
     }
 

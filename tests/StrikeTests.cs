@@ -52,5 +52,31 @@ public class StrikeTests : GameTest
         Assert.Null(GameObject.Find("MissIndicator"));
         Run(1f);
         Assert.Contains("[Log] Debuff结束，恢复正常速度", Output);
+
+        // A second miss while the indicator still fades leaves it at its own alpha once both are done.
+        Hold(KeyCode.A);
+        Run(0.25f);
+        Hold(KeyCode.A);
+        Run(1f);
+        Assert.Equal(3, Count("[Sound] swing"));
+        Transform indicator = GameObject.Find("Player").transform.Find("MissIndicator");
+        Assert.Equal(1f, indicator.GetChild(0).GetComponent<SpriteRenderer>().color.a);
+    }
+
+    [Fact]
+    public void AKeyPressedBetweenTheHitsOfOneStrikeStartsNoSecondStrike()
+    {
+        Quiet();
+        for (int i = 0; i < 10; i++) Find<ComboManager>().AddCombo();
+        Spawn("Small", new Vector3(0f, 2f));
+        Spawn("Small", new Vector3(0f, 3f));
+
+        Hold(KeyCode.W);
+        RunUntil(() => Count("戳中泡泡！") == 1, 1f);
+        Hold(KeyCode.W, 0f);
+        Run(1f);
+
+        Assert.Equal(2, Count("戳中泡泡！"));
+        Assert.Equal(2, Count("开始攻击动画"));
     }
 }
