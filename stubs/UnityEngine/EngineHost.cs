@@ -277,6 +277,8 @@ namespace UnityEngine
             {
                 c.done = true;
                 coroutines.Remove(c);
+                // As in Unity, a coroutine that waits on this one goes on at once, in the same frame.
+                foreach (Coroutine waiting in coroutines.Where(w => w.WaitsFor(c)).ToList()) Step(waiting);
                 return;
             }
             c.Wait(c.routine.Current, frameCount);
@@ -374,6 +376,8 @@ namespace UnityEngine
                 _ => 0
             };
         }
+
+        internal bool WaitsFor(Coroutine other) => !done && waitingFor == other;
 
         internal bool Ready(int frame) => waitingFor switch
         {
