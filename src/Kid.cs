@@ -136,12 +136,12 @@ public class Kid : NPC
 
         Debug.Log("开始逃跑");
         // 逃跑过程中反转角色方向
-        Transform spiteTransform = transform.parent;
-        Vector3 localScale = spiteTransform.localScale;
+        Transform parentTransform = transform.parent;
+        Vector3 localScale = parentTransform.localScale;
         // Sets x to -1 outright rather than toggling, so the kid always faces the same side while
         // fleeing.
         localScale.x = -1;
-        spiteTransform.localScale = localScale;
+        parentTransform.localScale = localScale;
 
         // 在3秒内移动
         while (timeElapsed < moveDuration)

@@ -49,16 +49,16 @@ public class MediumBubble : Bubble
 
         // The prefab needs a child named "bubble". The two small bubbles are centred on it, 2
         // units apart on x.
-        Vector2 currentBigBubblePosition = transform.Find("bubble").position;
+        Vector2 currentMediumBubblePosition = transform.Find("bubble").position;
         Vector2 offset = new Vector2(1f, 0f);
 
         // 生成两个小泡泡
-        GameObject mediumBubbleLeft = Instantiate(smallBubblePrefab, Vector2.zero, Quaternion.identity);
-        GameObject mediumBubbleRight = Instantiate(smallBubblePrefab, Vector2.zero, Quaternion.identity);
+        GameObject smallBubbleLeft = Instantiate(smallBubblePrefab, Vector2.zero, Quaternion.identity);
+        GameObject smallBubbleRight = Instantiate(smallBubblePrefab, Vector2.zero, Quaternion.identity);
 
         // 设置新泡泡的位置
-        mediumBubbleLeft.transform.position = currentBigBubblePosition + offset;
-        mediumBubbleRight.transform.position = currentBigBubblePosition - offset;
+        smallBubbleLeft.transform.position = currentMediumBubblePosition + offset;
+        smallBubbleRight.transform.position = currentMediumBubblePosition - offset;
 
         // 销毁当前泡泡
         gameObject.SetActive(false);

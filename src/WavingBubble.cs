@@ -35,7 +35,7 @@ public class WavingBubble : MonoBehaviour
     /// perturbationAmount is multiplied by baseRadius, so bigger bubbles wobble more.
     /// InitialPerturbationAmount takes the manager's InitialPerturbationAmount.
     /// </summary>
-    private void getValue() {
+    private void GetManagerValues() {
         scaleWhole = manager.scaleWhole;
         smoothFactor = manager.smoothFactor;
         dampingFactor = manager.dampingFactor;
@@ -61,7 +61,7 @@ public class WavingBubble : MonoBehaviour
         manager = GameObject.Find("WavingManager").GetComponent<WavingManager>();
         if (manager != null)
         {
-            getValue();
+            GetManagerValues();
         }
 
         // 创建多个圆形对象
