@@ -90,7 +90,7 @@ public abstract class Bubble : MonoBehaviour
             transform.position += new Vector3(movement.x, movement.y, 0f);
 
             // 检查是否已经接近目标
-            if (Vector2.Distance((Vector2)transform.position, targetPosition) <= targetThreshold)
+            if (Vector2.Distance(transform.position, targetPosition) <= targetThreshold)
             {
                 OnReachTarget();
             }

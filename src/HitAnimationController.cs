@@ -76,11 +76,10 @@ public class HitAnimationController : MonoBehaviour
 
         // 特效设置
         // 查找当前物体和其父物体
-        Transform selfTransform = transform;
-        Debug.Log(selfTransform.parent);
-        if (selfTransform != null && hitEffectPrefab != null)
+        Debug.Log(transform.parent);
+        if (hitEffectPrefab != null)
         {
-            GameObject hitEffect = Instantiate(hitEffectPrefab, selfTransform.position, selfTransform.rotation);
+            Instantiate(hitEffectPrefab, transform.position, transform.rotation);
         }
         else
         {

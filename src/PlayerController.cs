@@ -426,7 +426,7 @@ public class PlayerController : MonoBehaviour
         foreach (Collider2D collider in colliders)
         {
             // 计算碰撞体相对于角色的方向
-            Vector2 directionToCollider = (Vector2)(collider.transform.position - transform.position).normalized;
+            Vector2 directionToCollider = (collider.transform.position - transform.position).normalized;
             
             // 计算碰撞体相对于角色的角度
             float angleToCollider = Vector2.SignedAngle(Vector2.up, directionToCollider);
@@ -749,13 +749,11 @@ public class PlayerController : MonoBehaviour
             // Original alphas are stored per renderer, once, so that children with different base
             // opacity fade proportionally and are restored exactly, also when a second miss starts
             // a fade while the first one runs.
-            Dictionary<SpriteRenderer, float> originalAlphas = missIndicatorAlphas;
-            
             foreach (SpriteRenderer sprite in sprites)
             {
-                if (!originalAlphas.ContainsKey(sprite))
+                if (!missIndicatorAlphas.ContainsKey(sprite))
                 {
-                    originalAlphas[sprite] = sprite.color.a;
+                    missIndicatorAlphas[sprite] = sprite.color.a;
                 }
             }
             
@@ -772,7 +770,7 @@ public class PlayerController : MonoBehaviour
                 foreach (SpriteRenderer sprite in sprites)
                 {
                     Color color = sprite.color;
-                    color.a = currentAlpha * originalAlphas[sprite];
+                    color.a = currentAlpha * missIndicatorAlphas[sprite];
                     sprite.color = color;
                 }
                 
@@ -787,7 +785,7 @@ public class PlayerController : MonoBehaviour
             foreach (SpriteRenderer sprite in sprites)
             {
                 Color color = sprite.color;
-                color.a = originalAlphas[sprite];
+                color.a = missIndicatorAlphas[sprite];
                 sprite.color = color;
             }
         }
