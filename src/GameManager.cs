@@ -30,7 +30,7 @@ public class GameManager : MonoBehaviour
     public UnityEvent onGameOver = new UnityEvent();
     public UnityEvent<int> onScoreChanged = new UnityEvent<int>();
     public UnityEvent<int> onHealthChanged = new UnityEvent<int>();
-    public UnityEvent onGameWin = new UnityEvent();  // 新增胜利事件
+    public UnityEvent onGameWin = new UnityEvent();  // 胜利事件
 
     // 当前状态
     private GameState currentGameState;
@@ -176,7 +176,7 @@ public class GameManager : MonoBehaviour
 
         int finalPoints = points;
 
-        // 如果有ComboManager，确保使用新方法计算并增加连击
+        // 如果有ComboManager，按连击系数计算得分并增加连击
         if (comboManager != null)
         {
             finalPoints = comboManager.CalculateFinalScore(points);

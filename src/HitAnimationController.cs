@@ -7,7 +7,7 @@ public class HitAnimationController : MonoBehaviour
 {
     private Animator animator;
     public GameObject hitEffectPrefab;
-    public bool triggerOnStart = true; // 添加一个布尔变量来控制是否在开始时触发
+    public bool triggerOnStart = true; // 控制是否在开始时触发
 
     /// <summary>
     /// Expects the Animator on the first child; GetChild(0) throws when there are no children,

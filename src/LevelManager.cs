@@ -137,7 +137,7 @@ public class LevelManager : MonoBehaviour
         {
             case NPC.NPCType.Kid: return kidPrefab;
             case NPC.NPCType.Drunk: return drunkardPrefab;
-            case NPC.NPCType.Fat: return fatPrefab; // ✅ 处理 Fat NPC
+            case NPC.NPCType.Fat: return fatPrefab;
             default: return null;
         }
     }

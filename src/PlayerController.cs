@@ -109,7 +109,7 @@ public class PlayerController : MonoBehaviour
     private float originalRotationSpeed;   // 保存原始旋转速度
     private float debuffEndTime;          // debuff结束时间
     
-    // 添加保存手臂原始状态的变量
+    // 手臂原始状态
     private Vector3 armOriginalScale;    // 手臂原始缩放值
     private Vector3 armOriginalPosition; // 手臂原始位置
     private Quaternion armOriginalRotation; // 手臂原始旋转
@@ -122,19 +122,18 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     private bool isPerformingAttackAnimation = false;
     
-    // 在类的开头添加新的变量
     private bool isStruggling = false;           // 是否处于挣脱状态
     private KeyCode struggleStartKey;            // 开始挣脱的按键
     private int currentKeyPressCount = 0;        // 当前交替按键次数
     private bool isWaitingForLeftKey = false;    // 是否等待左键
     private bool isWaitingForRightKey = false;   // 是否等待右键
     private bool isWaitingForUpKey = false;      // 是否等待上键
-    private int attackCount = 0; // 添加攻击计数器
+    private int attackCount = 0; // 攻击计数器
     /// <summary>
     /// Cleared after one strike and set again only on a frame with no direction key held. Holding a
     /// key therefore strikes once per press, not every frame.
     /// </summary>
-    private bool canAttackAtCurrentAngle = true;  // 添加攻击标记
+    private bool canAttackAtCurrentAngle = true;  // 攻击标记
     /// <summary>
     /// Total key presses needed to escape, counted across both alternating keys. 8 means four
     /// presses of each key.
@@ -411,7 +410,6 @@ public class PlayerController : MonoBehaviour
         // Without an evolution manager, one bubble is hit per strike.
         int currentEvolutionLevel = evolutionManager != null ? evolutionManager.GetCurrentEvolutionLevel() : 1;
         
-        // 添加调试日志
         Debug.Log($"当前进化等级: {currentEvolutionLevel}");
 
         // 获取当前朝向的攻击方向
@@ -457,7 +455,6 @@ public class PlayerController : MonoBehaviour
         int maxAttackCount = currentEvolutionLevel;  // 最大可攻击次数等于进化等级
         int actualAttackCount = Mathf.Min(validTargets.Count, maxAttackCount); // 实际攻击数量
         
-        // 使用正确的变量进行调试日志
         Debug.Log($"当前进化等级: {currentEvolutionLevel}, 可攻击次数: {maxAttackCount}, 实际目标数: {actualAttackCount}");
 
         if (actualAttackCount > 0)
@@ -509,7 +506,7 @@ public class PlayerController : MonoBehaviour
                 playerStats.OnMissHit();
             }
             
-            // 添加Combo系统调用
+            // 重置连击
             if (GameManager.Instance?.ComboManager != null)
             {
                 GameManager.Instance.ComboManager.ResetCombo();
@@ -523,7 +520,6 @@ public class PlayerController : MonoBehaviour
         // With the default 0.3 s, the pause between consecutive hits is 0.09 s.
         float delayBetweenAttacks = attackDuration * 0.3f;
 
-        // 添加调试日志
         Debug.Log($"开始连续攻击，目标数量：{count}，总目标：{targets.Count}");
 
         // Both bounds are checked, so count can never index past the target list.
@@ -566,7 +562,7 @@ public class PlayerController : MonoBehaviour
 
     private IEnumerator PerformAttack(Vector3 targetPosition, float customDuration = -1f)
     {
-        // 添加双重检查：如果已经在攻击动画中，直接退出协程
+        // 如果已经在攻击动画中，直接退出协程
         if (isPerformingAttackAnimation)
         {
             // This leaves isAttacking unchanged and plays no sound, so a skipped call has no side
@@ -598,7 +594,7 @@ public class PlayerController : MonoBehaviour
         // 使用自定义的持续时间，如果没有提供则使用默认值
         float totalDuration = customDuration > 0 ? customDuration : attackDuration;
         
-        // 添加日志，确认方法已开始执行
+        // 记录方法已开始执行
         Debug.Log("开始攻击动画");
         
         // 保存原始状态
@@ -791,7 +787,7 @@ public class PlayerController : MonoBehaviour
         }
     }
 
-    // 添加一个辅助方法用于重置手臂状态
+    // 重置手臂状态的辅助方法
     private void ResetArmTransform()
     {
         // This does nothing unless an animation was interrupted mid-way. It restores the rest pose
@@ -1024,7 +1020,6 @@ public class PlayerController : MonoBehaviour
                 color.a = isActive ? 1f : originalAlpha;
                 spriteRenderer.color = color;
                 
-                // 增加调试日志
                 Debug.Log($"设置{keyImage.name}的透明度为: {color.a}");
             }
             else

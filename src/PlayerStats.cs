@@ -25,7 +25,7 @@ public class PlayerStats : MonoBehaviour
     public UnityEvent<float> onFatigueChanged;
     public UnityEvent onMaxFatigueReached;
 
-    private GameManager gameManager;  // 添加GameManager引用
+    private GameManager gameManager;  // GameManager引用
 
     private void Start()
     {

@@ -37,7 +37,7 @@ public class UIManager : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        // 添加单例
+        // 单例
         if (Instance == null)
         {
             Instance = this;
@@ -244,7 +244,7 @@ public class UIManager : MonoBehaviour
             evolutionManager.onEvolutionLevelChanged.RemoveListener(UpdateEvolutionUI);
         }
 
-        // 添加事件清理
+        // 事件清理
         if (GameManager.Instance != null)
         {
             GameManager.Instance.onGameOver.RemoveListener(OnGameOver);
